@@ -22,7 +22,7 @@ namespace InstallHelp {
                         // Only the first subkey with a non-empty AppRoot is used, and the method
                         // returns after launching it.
                         foreach (string instance in rkHelp.GetSubKeyNames()) {
-                            rkInstance = rkHelp.OpenSubKey(instance);
+                            using (rkInstance = rkHelp.OpenSubKey(instance))
                             if (rkInstance != null) {
                                 string appPath = rkInstance.GetValue("AppRoot") as string;
                                 if (appPath != null && appPath.Length > 0) {
@@ -54,8 +54,9 @@ namespace InstallHelp {
                                     foreach (string arg in args) {
                                         // Arguments with spaces are wrapped in quotes so they stay
                                         // one argument, but embedded quotes are not escaped.
+                                        // Trailing backslashes are doubled so they keep the closing quote.
                                         if (arg.Contains(" ")) {
-                                            args2 += "\"" + arg + "\" ";
+                                            args2 += "\"" + arg + new string('\\', arg.Length - arg.TrimEnd('\\').Length) + "\" ";
                                         } else {
                                             args2 += arg + " ";
                                         }
