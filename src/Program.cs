@@ -18,11 +18,10 @@ namespace InstallHelp {
             try {
                 using (RegistryKey rkHelp = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Help")) {
                     if (rkHelp != null) {
-                        RegistryKey rkInstance = null;
                         // Only the first subkey with a non-empty AppRoot is used, and the method
                         // returns after launching it.
                         foreach (string instance in rkHelp.GetSubKeyNames()) {
-                            using (rkInstance = rkHelp.OpenSubKey(instance))
+                            using (RegistryKey rkInstance = rkHelp.OpenSubKey(instance))
                             if (rkInstance != null) {
                                 string appPath = rkInstance.GetValue("AppRoot") as string;
                                 if (appPath != null && appPath.Length > 0) {
